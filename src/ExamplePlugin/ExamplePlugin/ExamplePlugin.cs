@@ -46,12 +46,12 @@ namespace ExamplePlugin
                 GameObject user = Util.FindNetworkObject(netId);
                 if (canJetpack)
                 {
-                    uint sound = AkSoundEngine.GetIDFromString("JetpackResume");
+                    uint sound = AkSoundEngine.GetIDFromString("ResumeJetpack");
                     EntitySoundManager.EmitSoundServer((AkEventIdArg)sound, user);
                 }
                 else
                 {
-                    uint sound = AkSoundEngine.GetIDFromString("JetpackPause");
+                    uint sound = AkSoundEngine.GetIDFromString("StopJetpack");
                     EntitySoundManager.EmitSoundServer((AkEventIdArg)sound, user);
                 }
             }
