@@ -128,13 +128,13 @@ namespace UnityEngine.Networking
 
     public class NetworkWriter
     {
-        private readonly MemoryStream buffer = new MemoryStream();
+        private readonly BinaryWriter writer = new BinaryWriter(new MemoryStream());
 
-        public void Write(NetworkInstanceId value) => new BinaryWriter(buffer).Write(value.Value);
+        public void Write(NetworkInstanceId value) => writer.Write(value.Value);
 
-        public void Write(bool value) => buffer.WriteByte(value ? (byte)1 : (byte)0);
+        public void Write(bool value) => writer.Write(value);
 
-        public byte[] ToArray() => buffer.ToArray();
+        public byte[] ToArray() => ((MemoryStream)writer.BaseStream).ToArray();
     }
 
     public class NetworkReader
