@@ -16,7 +16,6 @@ namespace BepInEx
         protected ManualLogSource Logger { get; }
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
     public class BepInPlugin : Attribute
     {
         public BepInPlugin(string GUID, string Name, string Version)
@@ -27,7 +26,6 @@ namespace BepInEx
         public string Name { get; }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute
     {
         public enum DependencyFlags

@@ -29,7 +29,6 @@ namespace R2API
 
 namespace R2API.Utils
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public class R2APISubmoduleDependency : Attribute
     {
         public R2APISubmoduleDependency(params string[] submodules)

@@ -19,6 +19,16 @@ namespace RoR2
         public static BodyIndex FindBodyIndex(string bodyName) => (BodyIndex)Array.IndexOf(bodyNames, bodyName);
     }
 
+    public static class RoR2Application
+    {
+        public static Action onLoad;
+    }
+
+    public class NetworkUser : MonoBehaviour
+    {
+        public bool isLocalPlayer;
+    }
+
     public class PlayerCharacterMasterController : MonoBehaviour
     {
         public static readonly List<PlayerCharacterMasterController> instances = new List<PlayerCharacterMasterController>();
@@ -26,6 +36,7 @@ namespace RoR2
         public static Action<PlayerCharacterMasterController> onPlayerAdded;
 
         public CharacterMaster master => GetComponent<CharacterMaster>();
+        public NetworkUser networkUser => GetComponent<NetworkUser>();
         public CharacterBody body => master.GetBody();
         public CharacterMotor bodyMotor => body?.GetComponent<CharacterMotor>();
         public InputBankTest bodyInputs => body?.GetComponent<InputBankTest>();

@@ -21,9 +21,12 @@ namespace UnityEngine
             this.name = name;
         }
 
-        public T AddComponent<T>() where T : Component, new()
+        public T AddComponent<T>() where T : Component, new() => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
         {
-            T component = new T { gameObject = this };
+            Component component = (Component)Activator.CreateInstance(type);
+            component.gameObject = this;
             components.Add(component);
             Run(component, "Awake");
             return component;

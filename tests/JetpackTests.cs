@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using ExamplePlugin;
 using Game;
@@ -19,6 +20,8 @@ namespace JetpackJoyrideRailgunner.Tests
             JetpackPlugin.fireTime = 0;
             PlayerCharacterMasterController.instances.Clear();
             PlayerCharacterMasterController.onPlayerAdded = null;
+            RoR2Application.onLoad = null;
+            BodyCatalog.bodyNames = new string[0];
             NetworkingAPI.messageTypes.Clear();
             SoundAPI.SoundBanks.banks.Clear();
             NetworkSoundEventCatalog.defs.Clear();
@@ -49,10 +52,13 @@ namespace JetpackJoyrideRailgunner.Tests
             Assert.Equal(new[] { ("PlayJetpack", body.gameObject), ("StopJetpack", body.gameObject) }, AkSoundEngine.played);
         }
 
-        [Fact]
-        public void FiringDownInTheAirPlaysTheJetpackUntilLanding()
+        // As a client in multiplayer, behind the host's player: this client's input drives its own body.
+        [Theory]
+        [InlineData(typeof(JetpackPlugin))]
+        [InlineData(typeof(ExamplePlugin.ExamplePlugin))]
+        public void FiringDownInTheAirPlaysTheJetpackUntilLanding(Type pluginType)
         {
-            Program.Start("RailgunnerBody");
+            CharacterBody body = Program.Start("RailgunnerBody", "RailgunnerBody", pluginType);
             AkSoundEngine.played.Clear();
 
             for (int i = 0; i < 16; i++)
@@ -68,6 +74,7 @@ namespace JetpackJoyrideRailgunner.Tests
 
             Program.Step(false, true, -0.5f, 2);
             Assert.Equal(new[] { "ResumeJetpack", "ResumeJetpack", "StopJetpack", "StopJetpack" }, Played());
+            Assert.All(AkSoundEngine.played, sound => Assert.Same(body.gameObject, sound.gameObject));
         }
 
         [Theory]

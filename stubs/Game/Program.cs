@@ -1,6 +1,6 @@
 // Stand-in for the game Risk of Rain 2, which can't run here: it does the game's part for the plugin and no more.
-// It loads JetpackPlugin as BepInEx does, adds one player and spawns its body, then runs one FixedUpdate for each
-// line of standard input: <fire 0|1> <grounded 0|1> <aim y> <attack speed>
+// It loads JetpackPlugin, then the body catalog, adds the host's player if named and this client's, then runs one
+// FixedUpdate for each line of standard input: <fire 0|1> <grounded 0|1> <aim y> <attack speed>
 using System;
 using System.Globalization;
 using ExamplePlugin;
@@ -17,7 +17,7 @@ namespace Game
 
         public static void Main(string[] args)
         {
-            Start(args.Length > 0 ? args[0] : "RailgunnerBody");
+            Start(args.Length > 0 ? args[0] : "RailgunnerBody", args.Length > 1 ? args[1] : null);
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -29,16 +29,27 @@ namespace Game
             }
         }
 
-        public static CharacterBody Start(string bodyName)
+        public static CharacterBody Start(string bodyName, string hostBodyName = null, Type pluginType = null)
         {
-            BodyCatalog.bodyNames = new[] { "CommandoBody", "RailgunnerBody" };
             NetworkServer.active = true;
             plugin = new GameObject("BepInEx_Manager");
-            plugin.AddComponent<JetpackPlugin>();
+            plugin.AddComponent(pluginType ?? typeof(JetpackPlugin));
+            BodyCatalog.bodyNames = new[] { "CommandoBody", "RailgunnerBody" };
+            RoR2Application.onLoad?.Invoke();
+            if (hostBodyName != null)
+            {
+                AddPlayer(hostBodyName, false);
+            }
+            return body = AddPlayer(bodyName, true);
+        }
+
+        private static CharacterBody AddPlayer(string bodyName, bool isLocalPlayer)
+        {
             GameObject player = new GameObject("PlayerMaster");
             CharacterMaster master = player.AddComponent<CharacterMaster>();
+            player.AddComponent<NetworkUser>().isLocalPlayer = isLocalPlayer;
             player.AddComponent<PlayerCharacterMasterController>();
-            return body = master.SpawnBody(bodyName);
+            return master.SpawnBody(bodyName);
         }
 
         public static void Step(bool fire, bool grounded, float aimY, float attackSpeed)

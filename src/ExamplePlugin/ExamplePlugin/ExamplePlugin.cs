@@ -133,7 +133,8 @@ namespace ExamplePlugin
         {
             if (PlayerCharacterMasterController.instances.Count == 0) return;
 
-            PlayerCharacterMasterController inputController = PlayerCharacterMasterController.instances[0];
+            PlayerCharacterMasterController inputController = PlayerCharacterMasterController.instances.Find(player => player.networkUser != null && player.networkUser.isLocalPlayer);
+            if (inputController == null) return;
             CharacterBody track = inputController.master.GetBody();
 
             if (inputController.bodyMotor == null || 
@@ -146,7 +147,7 @@ namespace ExamplePlugin
             Rigidbody rig = inputController.body.rigidbody;
             InputBankTest inputs = inputController.bodyInputs;
 
-            if (inputController.body.bodyIndex == (BodyIndex)97)
+            if (inputController.body.bodyIndex == BodyCatalog.FindBodyIndex("RailgunnerBody"))
             {
                 holdingM1 = false;
                 Component comp;

@@ -49,7 +49,7 @@ namespace ExamplePlugin
 				p.eventName = "ResumeJetpack";
 				ContentAddition.AddNetworkSoundEventDef(p);
 			}
-			RailgunnerIndex = BodyCatalog.FindBodyIndex("RailgunnerBody");
+			RoR2Application.onLoad += delegate { RailgunnerIndex = BodyCatalog.FindBodyIndex("RailgunnerBody"); };
 			PlayerCharacterMasterController.onPlayerAdded += delegate (PlayerCharacterMasterController instance)
 			{
 				Log.LogInfo("Adding component!");
@@ -79,7 +79,11 @@ namespace ExamplePlugin
 				return;
 			}
 
-			PlayerCharacterMasterController playerCharacterMaster = PlayerCharacterMasterController.instances[0];
+			PlayerCharacterMasterController playerCharacterMaster = PlayerCharacterMasterController.instances.Find(player => player.networkUser != null && player.networkUser.isLocalPlayer);
+			if (playerCharacterMaster == null)
+			{
+				return;
+			}
 
 			CharacterBody myBody = playerCharacterMaster.master.GetBody();
 			
