@@ -138,17 +138,3 @@ namespace RoR2.Audio
         }
     }
 }
-
-namespace RoR2.Achievements
-{
-    public class BaseAchievement
-    {
-    }
-}
-
-namespace RoR2.Networking
-{
-    public class NetworkManagerSystem
-    {
-    }
-}

@@ -3,8 +3,6 @@ using BepInEx;
 using RoR2;
 using R2API.Utils;
 using R2API;
-using RoR2.Achievements;
-using System.Reflection;
 using System.IO;
 using System;
 using UnityEngine.Networking;

@@ -4,13 +4,10 @@ using R2API.Networking.Interfaces;
 using R2API.Utils;
 using RoR2;
 using RoR2.Audio;
-using RoR2.Networking;
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
-using System.Runtime.CompilerServices;
 using R2API;
 
 namespace ExamplePlugin
