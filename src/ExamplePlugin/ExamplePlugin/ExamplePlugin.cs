@@ -45,12 +45,12 @@ namespace ExamplePlugin
                 if (canJetpack)
                 {
                     uint sound = AkSoundEngine.GetIDFromString("ResumeJetpack");
-                    EntitySoundManager.EmitSoundServer((AkEventIdArg)sound, user);
+                    EntitySoundManager.EmitSoundServer(sound, user);
                 }
                 else
                 {
                     uint sound = AkSoundEngine.GetIDFromString("StopJetpack");
-                    EntitySoundManager.EmitSoundServer((AkEventIdArg)sound, user);
+                    EntitySoundManager.EmitSoundServer(sound, user);
                 }
             }
         }
@@ -111,10 +111,10 @@ namespace ExamplePlugin
                         comp.obj = body.gameObject;
 
                         uint sound = AkSoundEngine.GetIDFromString("PlayJetpack");
-                        EntitySoundManager.EmitSoundServer((AkEventIdArg)sound, body.gameObject);
+                        EntitySoundManager.EmitSoundServer(sound, body.gameObject);
 
                         sound = AkSoundEngine.GetIDFromString("StopJetpack");
-                        EntitySoundManager.EmitSoundServer((AkEventIdArg)sound, body.gameObject);
+                        EntitySoundManager.EmitSoundServer(sound, body.gameObject);
 
                     }
                     catch (Exception ex)
@@ -165,7 +165,7 @@ namespace ExamplePlugin
                     {
                         if (!jetpack.Playing)
                         {
-                            EntitySoundManager.EmitSoundLocal((AkEventIdArg)AkSoundEngine.GetIDFromString("ResumeJetpack"), inputController.body.gameObject);
+                            EntitySoundManager.EmitSoundLocal(AkSoundEngine.GetIDFromString("ResumeJetpack"), inputController.body.gameObject);
                             jetpack.Playing = true;
                             NetworkIdentity identity = inputController.body.GetComponent<NetworkIdentity>();
                             new JetpackMsg(true, identity.netId).Send(R2API.Networking.NetworkDestination.Server);
@@ -174,7 +174,7 @@ namespace ExamplePlugin
                     {
                         if (jetpack.Playing)
                         {
-                            EntitySoundManager.EmitSoundLocal((AkEventIdArg)AkSoundEngine.GetIDFromString("StopJetpack"), inputController.body.gameObject);
+                            EntitySoundManager.EmitSoundLocal(AkSoundEngine.GetIDFromString("StopJetpack"), inputController.body.gameObject);
                             NetworkIdentity identity = inputController.body.GetComponent<NetworkIdentity>();
                             new JetpackMsg(false, identity.netId).Send(R2API.Networking.NetworkDestination.Server);
                         }

@@ -57,8 +57,8 @@ namespace ExamplePlugin
 						JetpackComponent jetpack = body.gameObject.AddComponent<JetpackComponent>();
 						jetpack.Playing = false;
 						jetpack.obj = body.gameObject;
-						EntitySoundManager.EmitSoundServer((AkEventIdArg)AkSoundEngine.GetIDFromString("PlayJetpack"), body.gameObject);
-						EntitySoundManager.EmitSoundServer((AkEventIdArg)AkSoundEngine.GetIDFromString("StopJetpack"), body.gameObject);
+						EntitySoundManager.EmitSoundServer(AkSoundEngine.GetIDFromString("PlayJetpack"), body.gameObject);
+						EntitySoundManager.EmitSoundServer(AkSoundEngine.GetIDFromString("StopJetpack"), body.gameObject);
 					}
 					catch (Exception ex)
 					{
