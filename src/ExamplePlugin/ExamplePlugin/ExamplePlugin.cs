@@ -142,7 +142,6 @@ namespace ExamplePlugin
                 track == null 
                 ) return;
             CharacterMotor motor = inputController.bodyMotor;
-            Rigidbody rig = inputController.body.rigidbody;
             InputBankTest inputs = inputController.bodyInputs;
 
             if (inputController.body.bodyIndex == BodyCatalog.FindBodyIndex("RailgunnerBody"))
